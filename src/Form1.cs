@@ -216,9 +216,10 @@ namespace FenmeZa
             if (_startMinimized)
             {
                 // These are the same hide-to-tray steps as in Form1_Resize; the window stays
-                // hidden until RestoreWindow.
-                this.WindowState = FormWindowState.Minimized;
+                // hidden until RestoreWindow. ShowInTaskbar recrée la fenêtre : sous Mono, le faire
+                // sur une fenêtre déjà réduite bloque la boucle de messages (minuteries arrêtées).
                 this.ShowInTaskbar = false;
+                this.WindowState = FormWindowState.Minimized;
                 this.Hide();
                 notifyIcon.Visible = true;
             }

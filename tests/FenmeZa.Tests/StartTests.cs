@@ -1,0 +1,83 @@
+/*
+ * Jobs that start in Program.Main: a minimised start and the single-instance guard. Main runs its
+ * own message loop; a timer started before it checks the window from inside that loop.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace FenmeZa.Tests
+{
+    public class StartTests : TestBase
+    {
+        private static readonly Type Program = typeof(Form1).Assembly.GetType("FenmeZa.Program");
+
+        private static Mutex Mutex() =>
+            (Mutex)Program.GetField("_mutex", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+
+        /// <summary>Runs Program.Main with args, calling inside once its window exists.</summary>
+        private static List<string> RunMain(string[] args, Action<Form1> inside)
+        {
+            List<string> seen = null;
+            Ui.Run(() =>
+            {
+                Mutex first = null;
+                var timer = new System.Windows.Forms.Timer { Interval = 300 };
+                timer.Tick += (s, e) =>
+                {
+                    Form1 form = Application.OpenForms.OfType<Form1>().FirstOrDefault();
+                    if (form == null) return;
+                    timer.Stop();
+                    first = Mutex();
+                    try { inside(form); }
+                    finally { R.Get<ToolStripMenuItem>(form, "menuItemExit").PerformClick(); }
+                };
+                timer.Start();
+                seen = Ui.Answer(() => R.Call(Program, "Main", new object[] { args }));
+                // Frees the single-instance name for the next start in this process: a second
+                // start's handle owns nothing, the first one's is released.
+                Mutex().Dispose();
+                first.ReleaseMutex();
+                first.Dispose();
+            });
+            return seen;
+        }
+
+        [Fact]
+        public void Job02_minimised_start_hides_the_window_and_shows_the_tray_icon()
+        {
+            bool ticked = false;
+            RunMain(new[] { "--verbose", "/MINIMIZED" }, form =>
+            {
+                Assert.False(form.Visible);
+                Assert.True(R.Get<NotifyIcon>(form, "notifyIcon").Visible);
+                // The message loop still serves timers (the schedule) while the window is hidden.
+                var t = new System.Windows.Forms.Timer { Interval = 100 };
+                t.Tick += (s, e) => ticked = true;
+                t.Start();
+                Ui.Pump(() => ticked);
+                t.Dispose();
+            });
+            Assert.True(ticked);
+        }
+
+        [Fact]
+        public void Job03_second_start_shows_the_notice_and_exits()
+        {
+            bool secondReturned = false;
+            var seen = RunMain(new string[0], form =>
+            {
+                Assert.True(form.Visible);
+                R.Call(Program, "Main", new object[] { new[] { "--minimized" } });
+                secondReturned = true;
+                Assert.Single(Application.OpenForms.OfType<Form1>());
+            });
+            Assert.True(secondReturned);
+            Assert.Single(seen);
+            Assert.StartsWith("FenmeZa | FenmeZa est déjà en cours d'exécution", seen[0]);
+        }
+    }
+}
