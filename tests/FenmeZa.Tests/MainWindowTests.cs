@@ -149,8 +149,8 @@ namespace FenmeZa.Tests
                 Assert.True(form.Visible);
 
                 R.Get<ToolStripMenuItem>(form, "menuItemExit").PerformClick();
-                Ui.Pump(() => form.IsDisposed || !form.Visible);
                 Assert.False(tray.Visible);
+                Assert.True(form.IsDisposed);
             });
         }
     }

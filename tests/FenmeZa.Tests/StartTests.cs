@@ -21,29 +21,20 @@ namespace FenmeZa.Tests
         /// <summary>Runs Program.Main with args, calling inside once its window exists.</summary>
         private static List<string> RunMain(string[] args, Action<Form1> inside)
         {
-            List<string> seen = null;
-            Ui.Run(() =>
+            Mutex first = null;
+            return Ui.InLoop(() =>
             {
-                Mutex first = null;
-                var timer = new System.Windows.Forms.Timer { Interval = 300 };
-                timer.Tick += (s, e) =>
-                {
-                    Form1 form = Application.OpenForms.OfType<Form1>().FirstOrDefault();
-                    if (form == null) return;
-                    timer.Stop();
-                    first = Mutex();
-                    try { inside(form); }
-                    finally { R.Get<ToolStripMenuItem>(form, "menuItemExit").PerformClick(); }
-                };
-                timer.Start();
-                seen = Ui.Answer(() => R.Call(Program, "Main", new object[] { args }));
-                // Frees the single-instance name for the next start in this process: a second
-                // start's handle owns nothing, the first one's is released.
-                Mutex().Dispose();
+                R.Call(Program, "Main", new object[] { args });
+                // Frees the single-instance name for the next start in this process: the first
+                // start's handle is released on its own thread, a second start's owns nothing.
+                if (Mutex() != first) Mutex().Dispose();
                 first.ReleaseMutex();
                 first.Dispose();
+            }, form =>
+            {
+                first = Mutex();
+                inside(form);
             });
-            return seen;
         }
 
         [Fact]
@@ -71,9 +62,10 @@ namespace FenmeZa.Tests
             var seen = RunMain(new string[0], form =>
             {
                 Assert.True(form.Visible);
+                int windows = Application.OpenForms.OfType<Form1>().Count();
                 R.Call(Program, "Main", new object[] { new[] { "--minimized" } });
                 secondReturned = true;
-                Assert.Single(Application.OpenForms.OfType<Form1>());
+                Assert.Equal(windows, Application.OpenForms.OfType<Form1>().Count());
             });
             Assert.True(secondReturned);
             Assert.Single(seen);

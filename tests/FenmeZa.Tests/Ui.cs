@@ -75,19 +75,95 @@ namespace FenmeZa.Tests
 
     public static class Ui
     {
-        /// <summary>Runs body on a thread of its own that serves as the UI thread; fails on timeout.</summary>
-        public static void Run(Action body, int timeoutMs = 90000)
+        private static readonly System.Collections.Concurrent.BlockingCollection<Action> Work =
+            new System.Collections.Concurrent.BlockingCollection<Action>();
+        private static Thread _thread;
+
+        /// <summary>
+        /// Runs body on the one UI thread of the test run, and fails on timeout. Mono posts every
+        /// async continuation to the thread that first made a window, so all tests share it.
+        /// </summary>
+        public static void Run(Action body, int timeoutMs = 90000) => Run(body, timeoutMs, false);
+
+        private static void Run(Action body, int timeoutMs, bool alone)
         {
-            Exception error = null;
-            var t = new Thread(() =>
+            lock (Work)
             {
-                try { body(); }
+                if (_thread == null)
+                {
+                    _thread = new Thread(() => { foreach (Action a in Work.GetConsumingEnumerable()) a(); }) { IsBackground = true };
+                    _thread.SetApartmentState(ApartmentState.STA);
+                    _thread.Start();
+                }
+            }
+            Exception error = null;
+            var done = new ManualResetEventSlim();
+            Action job = () =>
+            {
+                try
+                {
+                    Drain();
+                    body();
+                }
                 catch (Exception ex) { error = ex; }
-            });
-            t.SetApartmentState(ApartmentState.STA);
-            t.Start();
-            Assert.True(t.Join(timeoutMs), "UI thread timed out");
+                finally { done.Set(); }
+            };
+            if (alone)
+            {
+                // Mono binds async continuations to the first thread that makes a control: make
+                // sure that is the shared one before a program starts on a thread of its own.
+                Run(() => new Control().Dispose());
+                var t = new Thread(() => job());
+                t.SetApartmentState(ApartmentState.STA);
+                t.Start();
+            }
+            else Work.Add(job);
+            Assert.True(done.Wait(timeoutMs), "UI thread timed out");
             if (error != null) throw new Exception("UI thread failed", error);
+        }
+
+        /// <summary>
+        /// Runs start, which enters the program's message loop, on a thread of its own (Mono keeps
+        /// a loop's state on its thread after it ends), and calls inside once the main window is
+        /// open, then leaves through the tray's "Quitter". Returns the dialogs answered.
+        /// </summary>
+        public static List<string> InLoop(Action start, Action<Form1> inside)
+        {
+            List<string> seen = null;
+            Exception error = null;
+            Run(() =>
+            {
+                var earlier = new HashSet<Form1>(Application.OpenForms.OfType<Form1>());
+                var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    Form1 form = Application.OpenForms.OfType<Form1>().FirstOrDefault(f => !earlier.Contains(f));
+                    if (form == null || !(form.Visible || R.Get<NotifyIcon>(form, "notifyIcon").Visible)) return;
+                    timer.Stop();
+                    try { inside(form); }
+                    catch (Exception ex) { error = ex; }
+                    R.Get<ToolStripMenuItem>(form, "menuItemExit").PerformClick();
+                };
+                timer.Start();
+                seen = Answer(start);
+                timer.Dispose();
+            }, 90000, true);
+            if (error != null) throw new Exception("inside the loop", error);
+            return seen;
+        }
+
+        /// <summary>
+        /// Drops what an earlier test left queued: its quit message, and the window manager's late
+        /// events for windows whose forms are gone, which Mono fails on when it reads them.
+        /// </summary>
+        private static void Drain()
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                try { Application.DoEvents(); }
+                catch (ObjectDisposedException) { }
+                Thread.Sleep(10);
+            }
         }
 
         public static void Pump(Func<bool> until, int timeoutMs = 30000)
