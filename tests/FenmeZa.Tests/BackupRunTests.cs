@@ -120,25 +120,26 @@ namespace FenmeZa.Tests
                 using (var form = new Form1())
                 {
                     form.Show();
+                    string copy = Path.Combine(dst, "a.txt");
                     var seen = Ui.Answer(() =>
                     {
                         // Before the window opens nothing runs.
                         R.Call(form, "TimerBackup_Tick", null, EventArgs.Empty);
-                        Assert.False(Running(form));
+                        Assert.False(Running(form) || File.Exists(copy));
 
                         R.Get<DateTimePicker>(form, "dtpTime").Value = DateTime.Now;
                         R.Call(form, "TimerBackup_Tick", null, EventArgs.Empty);
-                        Assert.True(Running(form));
                         Ui.Pump(() => !Running(form));
+                        Assert.True(File.Exists(copy));
 
-                        File.Delete(Path.Combine(dst, "a.txt"));
+                        // Once a day: a later tick in the same window runs nothing.
+                        File.Delete(copy);
                         R.Call(form, "TimerBackup_Tick", null, EventArgs.Empty);
-                        Assert.False(Running(form));
+                        Assert.False(Running(form) || File.Exists(copy));
                     });
                     Assert.Empty(seen);
                 }
             });
-            Assert.False(File.Exists(Path.Combine(dst, "a.txt")));
             AppConfig saved = AppConfig.Load();
             Assert.Equal(DateTime.Today, saved.LastScheduledBackupUtc.ToLocalTime().Date);
             Assert.EndsWith("— Succès", saved.LastBackupStatus);

@@ -137,20 +137,24 @@ namespace FenmeZa.Tests
                 var tray = R.Get<NotifyIcon>(form, "notifyIcon");
                 form.Close();
                 Ui.Pump(() => !form.Visible);
-                Assert.True(tray.Visible);
+                Assert.True(tray.Visible, "tray");
+                // A person clicks the tray later: the window manager has settled by then.
+                Ui.Pump(() => false, 500, false);
 
                 R.Get<ToolStripMenuItem>(form, "menuItemOpen").PerformClick();
-                Assert.True(form.Visible);
+                Assert.True(form.Visible, "open");
                 Assert.False(tray.Visible);
 
                 form.WindowState = FormWindowState.Minimized;
                 Ui.Pump(() => !form.Visible);
+                Ui.Pump(() => false, 500, false);
                 R.Call(form, "NotifyIcon_DoubleClick", tray, EventArgs.Empty);
-                Assert.True(form.Visible);
+                Ui.Pump(() => false, 500, false);
+                Assert.True(form.Visible, "double-click");
 
                 R.Get<ToolStripMenuItem>(form, "menuItemExit").PerformClick();
                 Assert.False(tray.Visible);
-                Assert.True(form.IsDisposed);
+                Assert.True(form.IsDisposed, "exit");
             });
         }
     }

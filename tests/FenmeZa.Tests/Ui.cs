@@ -166,16 +166,21 @@ namespace FenmeZa.Tests
             }
         }
 
-        public static void Pump(Func<bool> until, int timeoutMs = 30000)
+        /// <summary>Pumps messages until the condition holds; fails after the timeout unless told not to.</summary>
+        public static void Pump(Func<bool> until, int timeoutMs = 30000, bool mustHold = true)
         {
             DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
             while (!until())
             {
+                if (DateTime.Now >= end && !mustHold) return;
                 Assert.True(DateTime.Now < end, "condition not reached in time");
                 Application.DoEvents();
                 Thread.Sleep(10);
             }
         }
+
+        /// <summary>What the innermost running Answer has answered so far.</summary>
+        public static List<string> Answered { get; private set; }
 
         /// <summary>
         /// Runs body while a timer answers every dialog that opens: a message box gets reply, a
@@ -185,6 +190,8 @@ namespace FenmeZa.Tests
         public static List<string> Answer(Action body, string path = null, DialogResult reply = DialogResult.Yes)
         {
             var seen = new List<string>();
+            List<string> outer = Answered;
+            Answered = seen;
             var handled = new HashSet<Form>(Application.OpenForms.Cast<Form>());
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
@@ -217,7 +224,7 @@ namespace FenmeZa.Tests
             };
             timer.Start();
             try { body(); }
-            finally { timer.Stop(); timer.Dispose(); }
+            finally { timer.Stop(); timer.Dispose(); Answered = outer; }
             return seen;
         }
 
