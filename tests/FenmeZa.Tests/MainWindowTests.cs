@@ -139,7 +139,7 @@ namespace FenmeZa.Tests
                 Ui.Pump(() => !form.Visible);
                 Assert.True(tray.Visible, "tray");
                 // A person clicks the tray later: the window manager has settled by then.
-                Ui.Pump(() => false, 500, false);
+                Ui.Settle(500);
 
                 R.Get<ToolStripMenuItem>(form, "menuItemOpen").PerformClick();
                 Assert.True(form.Visible, "open");
@@ -147,9 +147,9 @@ namespace FenmeZa.Tests
 
                 form.WindowState = FormWindowState.Minimized;
                 Ui.Pump(() => !form.Visible);
-                Ui.Pump(() => false, 500, false);
+                Ui.Settle(500);
                 R.Call(form, "NotifyIcon_DoubleClick", tray, EventArgs.Empty);
-                Ui.Pump(() => false, 500, false);
+                Ui.Settle(500);
                 Assert.True(form.Visible, "double-click");
 
                 R.Get<ToolStripMenuItem>(form, "menuItemExit").PerformClick();

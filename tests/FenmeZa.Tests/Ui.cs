@@ -166,13 +166,18 @@ namespace FenmeZa.Tests
             }
         }
 
-        /// <summary>Pumps messages until the condition holds; fails after the timeout unless told not to.</summary>
-        public static void Pump(Func<bool> until, int timeoutMs = 30000, bool mustHold = true)
+        /// <summary>Pumps messages for a while, as time passes between two things a person does.</summary>
+        public static void Settle(int ms)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(ms);
+            Pump(() => DateTime.Now >= end);
+        }
+
+        public static void Pump(Func<bool> until, int timeoutMs = 30000)
         {
             DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
             while (!until())
             {
-                if (DateTime.Now >= end && !mustHold) return;
                 Assert.True(DateTime.Now < end, "condition not reached in time");
                 Application.DoEvents();
                 Thread.Sleep(10);
