@@ -15,6 +15,16 @@ namespace FenmeZa.Tests
     {
         private static void Click(Form form, string button) => R.Get<Button>(form, button).PerformClick();
 
+        /// <summary>Starts a button's handler, which works in the background, and waits for its message.</summary>
+        private static string Test(Form form, string handler)
+        {
+            return Ui.Answer(() =>
+            {
+                R.Call(form, handler, null, EventArgs.Empty);
+                Ui.Pump(() => Ui.Answered.Count > 0);
+            }).Single();
+        }
+
         [Fact]
         public void Job14_licence_dialog_explains_a_refusal_and_removes_a_stored_key_after_confirmation()
         {
@@ -181,12 +191,7 @@ namespace FenmeZa.Tests
                     {
                         form.Show();
                         R.Get<TextBox>(form, "txtWebhookUrl").Text = " " + hook.Url + " ";
-                        var seen = Ui.Answer(() =>
-                        {
-                            R.Call(form, "BtnTestWebhook_Click", null, EventArgs.Empty);
-                            Ui.Pump(() => Ui.Answered.Count > 0);
-                        });
-                        Assert.Equal("FenmeZa PRO | Notification Webhook envoyée avec succès !", seen.Single());
+                        Assert.Equal("FenmeZa PRO | Notification Webhook envoyée avec succès !", Test(form, "BtnTestWebhook_Click"));
                     }
                 });
                 string body = hook.Bodies.Single();
@@ -204,20 +209,14 @@ namespace FenmeZa.Tests
                     using (var form = new SettingsForm(new AppConfig()))
                     {
                         form.Show();
-                        var seen = Ui.Answer(() => R.Call(form, "BtnTestEmail_Click", null, EventArgs.Empty));
-                        Assert.StartsWith("FenmeZa — Champs requis | ", seen.Single());
+                        Assert.StartsWith("FenmeZa — Champs requis | ", Test(form, "BtnTestEmail_Click"));
 
                         R.Get<TextBox>(form, "txtSmtpServer").Text = "127.0.0.1";
                         R.Get<NumericUpDown>(form, "numSmtpPort").Value = smtp.Port;
                         R.Get<CheckBox>(form, "chkSmtpSsl").Checked = false;
                         R.Get<TextBox>(form, "txtFrom").Text = "fenmeza@example.org";
                         R.Get<TextBox>(form, "txtTo").Text = "a@example.org;b@example.org";
-                        seen = Ui.Answer(() =>
-                        {
-                            R.Call(form, "BtnTestEmail_Click", null, EventArgs.Empty);
-                            Ui.Pump(() => Ui.Answered.Count > 0);
-                        });
-                        Assert.Equal("FenmeZa — Succès | E-mail de test envoyé avec succès !", seen.Single());
+                        Assert.Equal("FenmeZa — Succès | E-mail de test envoyé avec succès !", Test(form, "BtnTestEmail_Click"));
                     }
                 });
                 string mail = smtp.Messages.Single();

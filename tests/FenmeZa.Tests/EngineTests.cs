@@ -26,7 +26,7 @@ namespace FenmeZa.Tests
         private List<Regex> Exclusions(string raw, out bool ignoredCatchAll)
         {
             var args = new object[] { raw, false };
-            var list = (List<Regex>)typeof(BackupEngine).GetMethod("ParseExclusions", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, args);
+            var list = (List<Regex>)R.Call(typeof(BackupEngine), "ParseExclusions", args);
             ignoredCatchAll = (bool)args[1];
             return list;
         }
