@@ -101,7 +101,7 @@ namespace FenmeZa
 
         public Form1(bool startMinimized = false)
         {
-            // The flag takes effect in Form1_Load, not here.
+            // The flag takes effect in Form1_Load, run on Shown once the window is on screen, not here.
             _startMinimized = startMinimized;
             InitializeComponent();
             this.DoubleBuffered = true;
@@ -160,7 +160,7 @@ namespace FenmeZa
             this.dtpTime.ValueChanged += (s, e) => { if (!_isLoadingUI) { _config.BackupTime = dtpTime.Value; SaveConfig(); } };
             this.numRetention.ValueChanged += (s, e) => { if (!_isLoadingUI) { _config.RetentionDays = (int)numRetention.Value; SaveConfig(); } };
 
-            this.Load += Form1_Load;
+            this.Shown += Form1_Load;
             this.FormClosing += Form1_FormClosing;
             this.Resize += Form1_Resize;
             this.notifyIcon.DoubleClick += NotifyIcon_DoubleClick;
@@ -217,7 +217,8 @@ namespace FenmeZa
             {
                 // These are the same hide-to-tray steps as in Form1_Resize; the window stays
                 // hidden until RestoreWindow. ShowInTaskbar recrée la fenêtre : sous Mono, le faire
-                // sur une fenêtre déjà réduite bloque la boucle de messages (minuteries arrêtées).
+                // sur une fenêtre déjà réduite bloque la boucle de messages (minuteries arrêtées),
+                // et avant Shown l'ancienne fenêtre resterait affichée.
                 this.ShowInTaskbar = false;
                 this.WindowState = FormWindowState.Minimized;
                 this.Hide();

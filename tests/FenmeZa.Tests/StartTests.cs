@@ -4,6 +4,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -37,6 +38,16 @@ namespace FenmeZa.Tests
             });
         }
 
+        /// <summary>Main windows the X server shows on screen, stale frames Mono left behind included.</summary>
+        private static int MappedWindows()
+        {
+            var p = Process.Start(new ProcessStartInfo("xdotool", "search --onlyvisible --name \"FenmeZa .* Sauvegarde\"")
+            { UseShellExecute = false, RedirectStandardOutput = true });
+            string ids = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return ids.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Length;
+        }
+
         [Fact]
         public void Job02_minimised_start_hides_the_window_and_shows_the_tray_icon()
         {
@@ -51,6 +62,8 @@ namespace FenmeZa.Tests
                 t.Start();
                 Ui.Pump(() => ticked);
                 t.Dispose();
+                Ui.Settle(500);
+                Assert.Equal(0, MappedWindows());
             });
             Assert.True(ticked);
         }
