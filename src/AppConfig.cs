@@ -88,8 +88,9 @@ namespace FenmeZa
         }
 
         /// <summary>
-        /// Any failure while reading, parsing or decrypting is swallowed and yields a default
-        /// configuration, as does a missing file.
+        /// A missing file yields a default configuration. So does a file that cannot be read or
+        /// parsed, after the error is logged to ConfigError.log and the file is copied to
+        /// config.xml.corrupt, where later saves do not reach it.
         /// </summary>
         public static AppConfig Load()
         {
@@ -99,7 +100,7 @@ namespace FenmeZa
                 try
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(AppConfig));
-                    using (FileStream fs = new FileStream(configPath, FileMode.Open))
+                    using (FileStream fs = new FileStream(configPath, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
                         AppConfig cfg = (AppConfig)serializer.Deserialize(fs);
 
@@ -118,7 +119,18 @@ namespace FenmeZa
                         return cfg;
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    // Fichier illisible : erreur journalisée et copie conservée avant que Save ne
+                    // le remplace.
+                    try
+                    {
+                        File.AppendAllText(Path.Combine(GetLogsFolder(), "ConfigError.log"),
+                            $"[{DateTime.Now:yyyy-MM-dd HH:mm:ss}] Erreur lecture config : {ex}{Environment.NewLine}");
+                        File.Copy(configPath, configPath + ".corrupt", true);
+                    }
+                    catch { }
+                }
             }
             return new AppConfig();
         }

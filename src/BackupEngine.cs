@@ -588,7 +588,7 @@ namespace FenmeZa
                         AddFileToZipWithRetry(archive, file, entryName, ct, 3);
                         _copiedCount++;
                     }
-                    catch (Exception ex)
+                    catch (Exception ex) when (!(ex is OperationCanceledException))
                     {
                         Log("Erreur archivage '" + fileName + "' : " + ex.Message);
                         _errorCount++;
@@ -749,10 +749,13 @@ namespace FenmeZa
         /// Déchiffrement AES-256 supportant le format v2 (vérification HMAC-SHA256 obligatoire)
         /// et le format historique v1 (compatibilité ascendante).
         /// En cas de format non reconnu, d'en-tête incomplet ou d'intégrité invalide,
-        /// une exception est levée et le fichier de sortie n'est pas conservé.
+        /// une exception est levée et aucun fichier de sortie partiel n'est conservé.
         /// </summary>
         public static void DecryptFileAes256(string inputFile, string outputFile, string password)
         {
+            // Set once the output file is about to be written, so a file already there is kept
+            // when the failure comes first.
+            bool outputStarted = false;
             try
             {
                 using (FileStream fsIn = new FileStream(inputFile, FileMode.Open, FileAccess.Read, FileShare.Read))
@@ -788,6 +791,7 @@ namespace FenmeZa
                             aes.Key = keyDerivation.GetBytes(32);
                             aes.IV = keyDerivation.GetBytes(16);
 
+                            outputStarted = true;
                             using (ICryptoTransform decryptor = aes.CreateDecryptor())
                             using (CryptoStream csDecrypt = new CryptoStream(fsIn, decryptor, CryptoStreamMode.Read))
                             using (FileStream fsOut = new FileStream(outputFile, FileMode.Create, FileAccess.Write))
@@ -899,6 +903,7 @@ namespace FenmeZa
                             aes.Key = aesKey;
                             aes.IV = iv;
 
+                            outputStarted = true;
                             using (ICryptoTransform decryptor = aes.CreateDecryptor())
                             using (CryptoStream csDecrypt = new CryptoStream(innerStream, decryptor, CryptoStreamMode.Read))
                             using (FileStream fsOut = new FileStream(outputFile, FileMode.Create, FileAccess.Write))
@@ -915,9 +920,9 @@ namespace FenmeZa
             }
             catch
             {
-                // Whatever sits at outputFile when an error occurs is removed before rethrowing,
-                // so a failed decryption never leaves a partial output.
-                try { if (File.Exists(outputFile)) File.Delete(outputFile); } catch { }
+                // A partial output is removed before rethrowing, so a failed decryption never
+                // leaves one behind.
+                try { if (outputStarted && File.Exists(outputFile)) File.Delete(outputFile); } catch { }
                 throw;
             }
         }
@@ -1105,7 +1110,7 @@ namespace FenmeZa
                             }
                         }
                     }
-                    catch (Exception ex)
+                    catch (Exception ex) when (!(ex is OperationCanceledException))
                     {
                         Log("Erreur copie fichier '" + fileName + "' : " + ex.Message);
                         _errorCount++;

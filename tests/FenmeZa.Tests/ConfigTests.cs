@@ -27,6 +27,9 @@ namespace FenmeZa.Tests
             loaded.SourcePath = "/other";
             loaded.Save();
             Assert.Equal("/other", AppConfig.Load().SourcePath);
+            // A file another program has open for reading still loads.
+            using (new FileStream(ConfigXml, FileMode.Open, FileAccess.Read, FileShare.Read))
+                Assert.Equal("/other", AppConfig.Load().SourcePath);
             Assert.Contains("<SourcePath>/data</SourcePath>", File.ReadAllText(ConfigXml + ".bak"));
             Assert.False(File.Exists(ConfigXml + ".tmp"));
         }
@@ -44,6 +47,11 @@ namespace FenmeZa.Tests
             File.WriteAllText(ConfigXml, "<AppConfig><SourcePath>");
             Assert.Equal("", AppConfig.Load().SourcePath);
             Assert.Equal("*.tmp; *.temp; ~*", AppConfig.Load().ExclusionPatterns);
+            // The unreadable file is logged and kept aside, out of reach of the saves that follow.
+            new AppConfig().Save();
+            new AppConfig().Save();
+            Assert.Equal("<AppConfig><SourcePath>", File.ReadAllText(ConfigXml + ".corrupt"));
+            Assert.Contains("Erreur lecture config", File.ReadAllText(Path.Combine(AppConfig.GetLogsFolder(), "ConfigError.log")));
         }
 
         [Fact]

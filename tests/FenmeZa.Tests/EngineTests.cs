@@ -181,9 +181,11 @@ namespace FenmeZa.Tests
             string output = Path.Combine(Root, "restored.zip");
             BackupEngine.EncryptFileAes256(plain, enc, "bon");
 
+            // A file already at the output path is kept: the password is refused before it is touched.
             File.WriteAllText(output, "left from before");
             Assert.Throws<CryptographicException>(() => BackupEngine.DecryptFileAes256(enc, output, "mauvais"));
-            Assert.False(File.Exists(output));
+            Assert.Equal("left from before", File.ReadAllText(output));
+            File.Delete(output);
 
             byte[] bytes = File.ReadAllBytes(enc);
             bytes[40] ^= 1;
