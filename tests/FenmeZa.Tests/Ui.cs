@@ -173,6 +173,7 @@ namespace FenmeZa.Tests
             Pump(() => DateTime.Now >= end);
         }
 
+        /// <summary>Pumps messages until the condition holds; fails after the timeout.</summary>
         public static void Pump(Func<bool> until, int timeoutMs = 30000)
         {
             DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
