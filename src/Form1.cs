@@ -101,7 +101,7 @@ namespace FenmeZa
 
         public Form1(bool startMinimized = false)
         {
-            // The flag takes effect in Form1_Load, run on Shown once the window is on screen, not here.
+            // The flag takes effect in Form1_Shown, once the window is on screen, not here.
             _startMinimized = startMinimized;
             InitializeComponent();
             this.DoubleBuffered = true;
@@ -160,7 +160,7 @@ namespace FenmeZa
             this.dtpTime.ValueChanged += (s, e) => { if (!_isLoadingUI) { _config.BackupTime = dtpTime.Value; SaveConfig(); } };
             this.numRetention.ValueChanged += (s, e) => { if (!_isLoadingUI) { _config.RetentionDays = (int)numRetention.Value; SaveConfig(); } };
 
-            this.Shown += Form1_Load;
+            this.Shown += Form1_Shown;
             this.FormClosing += Form1_FormClosing;
             this.Resize += Form1_Resize;
             this.notifyIcon.DoubleClick += NotifyIcon_DoubleClick;
@@ -210,7 +210,7 @@ namespace FenmeZa
             }
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void Form1_Shown(object sender, EventArgs e)
         {
             // Minimisation au démarrage si fourni en ligne de commande ou paramètre
             if (_startMinimized)
