@@ -866,7 +866,7 @@ namespace FenmeZa
                             // into memory.
                             while (remaining > 0)
                             {
-                                int toRead = (int)Math.Min((long)buffer.Length, remaining);
+                                int toRead = (int)Math.Min(buffer.Length, remaining);
                                 int read = fsIn.Read(buffer, 0, toRead);
                                 if (read <= 0) break;
                                 hmac.TransformBlock(buffer, 0, read, null, 0);
@@ -958,7 +958,7 @@ namespace FenmeZa
                 // Once the budget is used up it reports end of stream, which lets the CryptoStream
                 // finish its last block and padding.
                 if (_remaining <= 0) return 0;
-                int toRead = (int)Math.Min((long)count, _remaining);
+                int toRead = (int)Math.Min(count, _remaining);
                 // The request is clamped to the remaining budget, and the budget shrinks by what
                 // was actually read, so short reads from the inner stream are handled.
                 int read = _inner.Read(buffer, offset, toRead);

@@ -66,7 +66,7 @@ namespace FenmeZa
             txtSmtpServer.Text = Config.SmtpServer;
             // NumericUpDown.Value throws when given a value outside Minimum..Maximum, so the
             // stored port is clamped first. A stored 0 becomes 1, and 70000 becomes 65535.
-            numSmtpPort.Value = Math.Max(numSmtpPort.Minimum, Math.Min(numSmtpPort.Maximum, (decimal)Config.SmtpPort));
+            numSmtpPort.Value = Math.Max(numSmtpPort.Minimum, Math.Min(numSmtpPort.Maximum, Config.SmtpPort));
             chkSmtpSsl.Checked = Config.SmtpSsl;
             txtSmtpUser.Text = Config.SmtpUser;
             txtSmtpPass.Text = Config.SmtpPass;
@@ -91,7 +91,7 @@ namespace FenmeZa
 
             chkInterval.Checked = Config.UseIntervalSchedule;
             // Same clamping as the port, to 1..24. A stored 48 shows as 24, and 0 shows as 1.
-            numIntervalHours.Value = Math.Max(numIntervalHours.Minimum, Math.Min(numIntervalHours.Maximum, (decimal)Config.IntervalHours));
+            numIntervalHours.Value = Math.Max(numIntervalHours.Minimum, Math.Min(numIntervalHours.Maximum, Config.IntervalHours));
 
             // Days are a comma-separated list where 0 is Sunday and 1 to 6 are Monday to Saturday.
             // A null setting falls back to all seven days, and each box is checked when its digit
