@@ -287,8 +287,7 @@ namespace FenmeZa
                 btnMultiSources.Text = sourcesCount > 0 ? $"+ {sourcesCount} source(s)" : "+ Sources";
                 // Any BackupMode other than ZipAes or Zip, null included, is displayed as
                 // incremental copy.
-                string modeStr = _config.BackupMode == "ZipAes" ? "Mode : Archive .ZIP + AES-256" : (_config.BackupMode == "Zip" ? "Mode : Archive .ZIP datée" : "Mode : Copie incrémentielle");
-                lblModeBadge.Text = modeStr;
+                lblModeBadge.Text = _config.BackupMode == "ZipAes" ? "Mode : Archive .ZIP + AES-256" : (_config.BackupMode == "Zip" ? "Mode : Archive .ZIP datée" : "Mode : Copie incrémentielle");
                 lblModeBadge.ForeColor = Color.FromArgb(15, 118, 110);
             }
             else

@@ -273,10 +273,7 @@ namespace FenmeZa
 
             btnTestWebhook.Enabled = false;
             try {
-                await Task.Run(() => {
-                    string msg = "✅ **[FenmeZa PRO]** Test de notification Webhook réussi !";
-                    BackupEngine.SendWebhookMessage(url, msg);
-                });
+                await Task.Run(() => BackupEngine.SendWebhookMessage(url, "✅ **[FenmeZa PRO]** Test de notification Webhook réussi !"));
                 MessageBox.Show("Notification Webhook envoyée avec succès !", "FenmeZa PRO", MessageBoxButtons.OK, MessageBoxIcon.Information);
             } catch (Exception ex) {
                 MessageBox.Show("Erreur Webhook : " + ex.Message, "FenmeZa PRO", MessageBoxButtons.OK, MessageBoxIcon.Error);
