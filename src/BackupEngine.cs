@@ -660,7 +660,7 @@ namespace FenmeZa
         ///   [16] salt PBKDF2
         ///   [16] IV
         ///   [N]  données chiffrées (CBC + PKCS7)
-        ///   [32] HMAC-SHA256(saltHmac, tout ce qui précède)
+        ///   [32] HMAC-SHA256(hmacKey, tout ce qui précède)
         ///
         /// En cas d'erreur, le fichier de sortie partiel est supprimé.
         /// </summary>
